@@ -83,7 +83,6 @@ namespace PrinterMonitor
         /// </summary>
         public void ResumeJob(int id)
         {
-            if (!File.Exists(Spool.File(printerName, id, ".job"))) return;
             File.Delete(Spool.File(printerName, id, ".paused"));
             Spool.Print(printerName, id);
         }
