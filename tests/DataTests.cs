@@ -104,6 +104,18 @@ namespace Tests
         }
 
         [Fact]
+        public void NewJobThatCannotBeRecordedIsRefusedAndLeavesTheOthersAsTheyAre()
+        {
+            Setup.Fresh();
+            Jobs j = new Jobs();
+            j.NewJob("P", "Doc", "alice", "PC1", 3, 100);
+            j.NewJob("P", "Doc", "alice", "PC1", 3, 100);
+            Setup.Sql("CREATE TRIGGER refuse BEFORE INSERT ON tbJobs BEGIN SELECT RAISE(ABORT, 'refused'); END");
+            Assert.Equal(-1, j.NewJob("P", "Other", "alice", "PC1", 3, 100));
+            Assert.Equal("OK Duplicate", Vets());
+        }
+
+        [Fact]
         public void NewJobStoresNoPagesAsOneAndCutsALongName()
         {
             Setup.Fresh();

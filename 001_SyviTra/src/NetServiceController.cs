@@ -17,6 +17,7 @@ namespace SyviTra
             // Blocks until NET.EXE exits; the exit code is never read here, so callers learn
             // nothing of success.
             proc.WaitForExit();
+            proc.Close();
         }
 
         public static void StopServices()
@@ -28,6 +29,7 @@ namespace SyviTra
             proc.Start();
 
             proc.WaitForExit();
+            proc.Close();
         }
 
     }

@@ -7,7 +7,8 @@ namespace PELDEVIODataAccess
 	public class Jobs : Settings
 	{
 		/// <summary>
-		/// Returns -1 when the job is a duplicate and 1 otherwise; the return value is never 0.
+		/// Returns -1 when the job is a duplicate or cannot be recorded, and 1 otherwise; the return
+		/// value is never 0.
 		/// </summary>
 		public int NewJob(string printer, string doc, string owner, string mac, int pages, int size)
 		{
@@ -37,13 +38,15 @@ namespace PELDEVIODataAccess
 			this.cmd.Parameters.AddWithValue("@6", size);
 			try
 			{
-				// An insert failure is only logged, so the steps below go on using the highest job
-				// ID already in the table.
 				this.cmd.ExecuteNonQuery();
 			}
 			catch(Exception e)
 			{
+				// A job that cannot be recorded is reported as -1, so the caller deletes it, and no
+				// other job's record is touched.
 				this.l.WriteLog("EXCEPTION: " + e.Message + " " + e.InnerException + " " + e.Source);
+				this.con.Close();
+				return -1;
 			}
 
 			// Takes the new job to be the highest ID; a job inserted in between by another writer

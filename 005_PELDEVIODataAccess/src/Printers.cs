@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Data.OleDb;
 using GarleNor;
@@ -8,8 +9,8 @@ namespace PELDEVIODataAccess
 	public class Printers : Settings
 	{
 		/// <summary>
-		/// Upsert by name: a failed lookup of the printer ID is taken to mean the printer is
-		/// missing, and the catch inserts it instead.
+		/// Upsert by name: a lookup that finds no printer ID means the printer is missing, and the
+		/// catch inserts it instead.
 		/// </summary>
 		public void AddPrinter(string printername, int status)
 		{
@@ -26,15 +27,16 @@ namespace PELDEVIODataAccess
 				this.cmd.Parameters.Clear();
 				this.l.WriteLog("Printer exists so updating status to " + status.ToString());
 				this.cmd.CommandText = "UPDATE tbPrinters SET f_PrinterActive = @2 WHERE f_PrinterName = @1";
-				this.cmd.Parameters.AddWithValue("@1", printername);
+				// Parameters bind in the order of the placeholders, so @2 goes first.
 				this.cmd.Parameters.AddWithValue("@2", status);
+				this.cmd.Parameters.AddWithValue("@1", printername);
 				this.cmd.ExecuteNonQuery();
 				this.con.Close();
 			}
-			catch
+			catch (NullReferenceException)
 			{
-				// Any failure reaches this branch, including a failure of the UPDATE, so an
-				// existing printer can be inserted a second time.
+				// Only a missing printer comes here; a failure of the lookup or the UPDATE is passed
+				// to the caller.
 				this.l.WriteLog("Printer doesnt exist, so adding new one");
 				this.cmd.CommandText = "INSERT INTO tbPrinters (f_PrinterName, f_PrinterActive) VALUES (@1, @2)";
 				this.cmd.Parameters.Clear();
@@ -77,7 +79,7 @@ namespace PELDEVIODataAccess
 				int printerid = int.Parse(cmd.ExecuteScalar().ToString());
 				this.con.Close();
 			}
-			catch
+			catch (NullReferenceException)
 			{
 				this.cmd.Parameters.Clear();
 				this.cmd.CommandText = "INSERT INTO tbPrinters (f_PrinterName, f_PrinterActive) VALUES (@1, 0)";

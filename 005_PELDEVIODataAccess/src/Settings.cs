@@ -38,6 +38,7 @@ namespace PELDEVIODataAccess
 		{
 			// Has no WHERE clause, so every row in tbSettings gets the new status.
 			this.cmd.CommandText = "UPDATE tbSettings SET f_MonitorStatus = @1";
+			this.cmd.Parameters.Clear();
 			this.cmd.Parameters.AddWithValue("@1", status);
 			con.Open();
 			this.cmd.ExecuteNonQuery();

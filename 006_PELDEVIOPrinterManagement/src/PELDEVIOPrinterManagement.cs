@@ -36,14 +36,16 @@ namespace PELDEVIOPrinterManagement
                 {
                     l.WriteLog("Found job with params " + PrinterName + ", " + jobid.ToString() + ", " +
                         UserName + ", " + mac + ", " + DocumentName);
+                    DateTime giveUp = DateTime.Now.AddMinutes(1);
                     do
                     {
                         // Polls every 250 ms until the job has finished spooling, so the page
-                        // count and size read next are final. There is no timeout, so a job that
-                        // never leaves the spooling state blocks this call for good.
+                        // count and size read next are final. After a minute it takes them as they
+                        // stand, so a job that never finishes spooling does not hold up the
+                        // printer's later jobs.
                         System.Threading.Thread.Sleep(250);
                     }
-                    while (job.Spooling);
+                    while (job.Spooling && DateTime.Now < giveUp);
 
                     // The values go through ToString and int.Parse, so a value that does not parse
                     // as an int throws and the job is never recorded.
@@ -52,6 +54,7 @@ namespace PELDEVIOPrinterManagement
 
                 }
             }
+            m_printerThread.Dispose();
             l.WriteLog("Writing database values: " + PrinterName + ", " + jobid.ToString() + ", " +
                 UserName + ", " + mac + ", " + DocumentName + ", " + TotalPages.ToString() + ", " + JobSize.ToString() );
 
@@ -370,6 +373,7 @@ namespace PELDEVIOPrinterManagement
 
                 }
             }
+            m_printerThread.Dispose();
         }
     }
 }

@@ -1,6 +1,8 @@
 // Stand-in for System.Data.OleDb, which Mono does not implement: the members that the data
-// classes call, handing on to SQLite through Mono.Data.Sqlite. Parameters keep their names
-// (@1, @2 ...), so SQLite binds them by name. The connection string is SQLite's.
+// classes call, handing on to SQLite through Mono.Data.Sqlite. As OleDb does, parameters bind by
+// position whatever their names: the first in the collection fills the first placeholder (@1, @2 ...)
+// in the text, and so on. The connection string is SQLite's.
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
@@ -33,6 +35,7 @@ namespace System.Data.OleDb
 	public class OleDbCommand
 	{
 		private SqliteCommand sqlite = new SqliteCommand();
+		private string text;
 
 		public OleDbConnection Connection
 		{
@@ -41,7 +44,7 @@ namespace System.Data.OleDb
 
 		public string CommandText
 		{
-			set { sqlite.CommandText = value; }
+			set { text = value; }
 		}
 
 		public SqliteParameterCollection Parameters
@@ -51,12 +54,22 @@ namespace System.Data.OleDb
 
 		public object ExecuteScalar()
 		{
+			Bind();
 			return sqlite.ExecuteScalar();
 		}
 
 		public int ExecuteNonQuery()
 		{
+			Bind();
 			return sqlite.ExecuteNonQuery();
+		}
+
+		// Names the placeholders and the parameters @p0, @p1 ... in the order of each.
+		private void Bind()
+		{
+			int placeholder = 0;
+			sqlite.CommandText = Regex.Replace(text, @"@\w+", m => "@p" + placeholder++);
+			for (int i = 0; i < sqlite.Parameters.Count; i++) sqlite.Parameters[i].ParameterName = "@p" + i;
 		}
 	}
 

@@ -7,7 +7,7 @@ using SpoolerStandIn;
 
 namespace PrinterQueueWatch
 {
-    public class PrinterMonitorComponent
+    public class PrinterMonitorComponent : System.ComponentModel.Component
     {
         public string DeviceName { get; set; }
 
