@@ -13,8 +13,8 @@ namespace PELDEVIODataAccess
 		public int NewJob(string printer, string doc, string owner, string mac, int pages, int size)
 		{
 			int jobVettingStatus, newJobID, existingjobid, duplimitsec, correctedlength;
-			DateTime timesubmitted, exisitingjob, computedtime;
-			TimeSpan dupilimitts;
+			DateTime timesubmitted, existingjobtime, computedtime;
+			TimeSpan duplimitts;
 
 			// A job reported with 0 pages is stored and compared as 1 page.
 			if (pages == 0) pages = 1;
@@ -78,7 +78,7 @@ namespace PELDEVIODataAccess
 				//Get the time the original job was submitted
 				this.cmd.CommandText = "SELECT f_TimeSubmitted FROM tbJobs WHERE f_JobID = @1";
 				this.cmd.Parameters.AddWithValue("@1", existingjobid);
-				exisitingjob = (DateTime)cmd.ExecuteScalar();
+				existingjobtime = (DateTime)cmd.ExecuteScalar();
 				this.cmd.Parameters.Clear();
 
 				//Get the time in seconds the User is allowed to print the same document
@@ -87,11 +87,11 @@ namespace PELDEVIODataAccess
 				duplimitsec = int.Parse(this.cmd.ExecuteScalar().ToString());
 				// The limit is in seconds; e.g. 300 allows a reprint of the same job after 5
 				// minutes.
-				dupilimitts = new TimeSpan(0, 0, duplimitsec);
+				duplimitts = new TimeSpan(0, 0, duplimitsec);
 
 				//Add the tolerance to the job submission time which gives the last possible date
 				//when a new job can be counted as a NOT duplicate.
-				computedtime = exisitingjob.Add(dupilimitts);
+				computedtime = existingjobtime.Add(duplimitts);
 
 				//If the time now is equal or earlier than the computed time of the existing job
 				//it will return -1, otherwise it will return 0.

@@ -6,8 +6,8 @@ using PrinterMonitor;
 namespace PELDEVIOPrinterManagement
 {
     /// <summary>
-    /// Records each new job after it has finished spooling and returns the id that the data layer
-    /// gives back.
+    /// Records each new job after it has finished spooling and returns what the data layer gives
+    /// back: -1 for a duplicate or a job that cannot be recorded, 1 otherwise.
     /// </summary>
     class Spooling
     {
@@ -22,15 +22,15 @@ namespace PELDEVIOPrinterManagement
             int TotalPages = 0;
             int JobSize = 0;
 
-            PrinterQueueWatch.PrinterMonitorComponent m_printerThread = new PrinterQueueWatch.PrinterMonitorComponent();
-            m_printerThread.DeviceName = PrinterName;
+            PrinterQueueWatch.PrinterMonitorComponent printerQueue = new PrinterQueueWatch.PrinterMonitorComponent();
+            printerQueue.DeviceName = PrinterName;
 
 
             l.WriteLog("Entering WaitForSpooling FOREACH with params " + PrinterName + ", " + jobid.ToString() + ", " +
                 UserName + ", " + mac + ", " + DocumentName);
             // If no job matches jobid, both totals stay 0 and the database record is still written
             // with zero pages and zero size.
-            foreach (PrinterQueueWatch.PrintJob job in m_printerThread.PrintJobs)
+            foreach (PrinterQueueWatch.PrintJob job in printerQueue.PrintJobs)
             {
                 if (job.JobId == jobid)
                 {
@@ -54,15 +54,13 @@ namespace PELDEVIOPrinterManagement
 
                 }
             }
-            m_printerThread.Dispose();
+            printerQueue.Dispose();
             l.WriteLog("Writing database values: " + PrinterName + ", " + jobid.ToString() + ", " +
                 UserName + ", " + mac + ", " + DocumentName + ", " + TotalPages.ToString() + ", " + JobSize.ToString() );
 
             // Whatever NewJob returns is passed straight back, and the caller treats -1 as a
             // failed recording.
-            int jobID = j.NewJob(PrinterName, DocumentName, UserName, mac, TotalPages, JobSize);
-
-            return jobID;
+            return j.NewJob(PrinterName, DocumentName, UserName, mac, TotalPages, JobSize);
         }
     }
 
@@ -355,9 +353,9 @@ namespace PELDEVIOPrinterManagement
         /// </summary>
         public void RemoveOutstandingJobs(string PrinterName)
         {
-            PrinterQueueWatch.PrinterMonitorComponent m_printerThread = new PrinterQueueWatch.PrinterMonitorComponent();
-            m_printerThread.DeviceName = PrinterName;
-            foreach (PrinterQueueWatch.PrintJob job in m_printerThread.PrintJobs)
+            PrinterQueueWatch.PrinterMonitorComponent printerQueue = new PrinterQueueWatch.PrinterMonitorComponent();
+            printerQueue.DeviceName = PrinterName;
+            foreach (PrinterQueueWatch.PrintJob job in printerQueue.PrintJobs)
             {
                 if (job.Paused)
                 {
@@ -373,7 +371,7 @@ namespace PELDEVIOPrinterManagement
 
                 }
             }
-            m_printerThread.Dispose();
+            printerQueue.Dispose();
         }
     }
 }
