@@ -18,7 +18,7 @@ namespace PELDEVIODataAccess
 
 		public Settings()
 		{
-			con.ConnectionString = rr.ReadRegValue("Database").ToString();
+			con.ConnectionString = rr.ReadRegValue("Database");
 			cmd.Connection = this.con;
 			cmd.Parameters.Clear();
 		}

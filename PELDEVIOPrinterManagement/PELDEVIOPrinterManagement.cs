@@ -47,10 +47,8 @@ namespace PELDEVIOPrinterManagement
                     }
                     while (job.Spooling && DateTime.Now < giveUp);
 
-                    // The values go through ToString and int.Parse, so a value that does not parse
-                    // as an int throws and the job is never recorded.
-                    TotalPages = int.Parse(job.TotalPages.ToString());
-                    JobSize = int.Parse(job.JobSize.ToString());
+                    TotalPages = job.TotalPages;
+                    JobSize = job.JobSize;
 
                 }
             }
@@ -156,8 +154,6 @@ namespace PELDEVIOPrinterManagement
             string printer = job.PrinterName;
             string user = job.UserName;
             string document = job.DocumentName;
-            string total = job.TotalPages.ToString();
-            string startTime = job.StartTimeUtc.ToShortDateString();
             string mac = job.MachineName;
 
             Spooling s = new Spooling();
@@ -167,24 +163,24 @@ namespace PELDEVIOPrinterManagement
 
             //if queue management is on, we have to wait for printer to finish spooling
             //before pausing the print queue
-            int iJob = s.WaitForSpooling(printer, int.Parse(id), user, mac, document);
+            int iJob = s.WaitForSpooling(printer, job.Id, user, mac, document);
 
             // A failed recording deletes the job rather than leaving it held, so a failed job
             // never prints.
             if (iJob == -1)
             {
                 m_printerMonitor.DeleteJob(job.Id);
-                l.WriteLog("Job deleted - Printer: " + printer + ", ID = " + id.ToString() + ", Document = " + document);
+                l.WriteLog("Job deleted - Printer: " + printer + ", ID = " + id + ", Document = " + document);
             }
             else
             {
 
                 m_printerMonitor.ResumeJob(job.Id);
-                l.WriteLog("Job resumed - Printer: " + printer + ", ID = " + id.ToString() + ", Document = " + document);
+                l.WriteLog("Job resumed - Printer: " + printer + ", ID = " + id + ", Document = " + document);
                 
                 //at this point we need to stop logging until the job has been 
                 //confirmed, otherwise we will skip jobs as the print queue pauses.
-                if (iQueueStatus == 1) ManagementResumeJob(int.Parse(id));
+                if (iQueueStatus == 1) ManagementResumeJob(job.Id);
             }
 
             // Runs after every new job, whatever the outcome, so paused jobs more than a minute
@@ -363,7 +359,7 @@ namespace PELDEVIOPrinterManagement
 
                     // Uses local time, so job.Submitted must be local time as well for the
                     // one-minute cutoff to hold.
-                    DateTime now = System.DateTime.Now;
+                    DateTime now = DateTime.Now;
                     DateTime thisTime = now.Subtract(oneMinute);
 
                     if (job.Submitted < thisTime)

@@ -39,21 +39,21 @@ namespace PELDEVIO_Service
             // their defaults.
             try
             {
-                ps.Printer1 = printer[0].ToString();
+                ps.Printer1 = printer[0];
                 l.WriteLog("Printer 1 name: " + ps.Printer1);
             }
             catch { }
 
             try
             {
-                ps.Printer2 = printer[1].ToString();
+                ps.Printer2 = printer[1];
                 l.WriteLog("Printer 2 name: " + ps.Printer2);
             }
             catch { }
 
             try
             {
-                ps.Printer3 = printer[2].ToString();
+                ps.Printer3 = printer[2];
                 l.WriteLog("Printer 3 name: " + ps.Printer3);
             }
             catch { }

@@ -26,7 +26,7 @@ namespace PrinterLogging
         {
             try
             {
-                AppPath = rr.ReadRegValue("LogFile").ToString();
+                AppPath = rr.ReadRegValue("LogFile");
             }
             catch
             {
@@ -40,7 +40,7 @@ namespace PrinterLogging
             sw.WriteLine(DateTime.Now + " --------------->>> " + Log);
             sw.Flush();
             sw.Close();
-            System.IO.FileInfo fileInfo = new System.IO.FileInfo(FileName);
+            FileInfo fileInfo = new FileInfo(FileName);
             // The size check runs after the write, so the entry just written is lost whenever it
             // pushes the file past the limit.
             if (fileInfo.Length > 1000000)

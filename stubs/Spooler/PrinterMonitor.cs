@@ -22,8 +22,6 @@ namespace PrinterMonitor
         public string PrinterName;
         public string UserName;
         public string DocumentName;
-        public int TotalPages;
-        public System.DateTime StartTimeUtc;
         public string MachineName;
     }
 
@@ -71,8 +69,6 @@ namespace PrinterMonitor
             job.PrinterName = printerName;
             job.UserName = Spool.Field(printerName, id, "owner");
             job.DocumentName = Spool.Field(printerName, id, "document");
-            job.TotalPages = Spool.Number(printerName, id, "pages");
-            job.StartTimeUtc = File.GetLastWriteTimeUtc(Spool.File(printerName, id, ".job"));
             job.MachineName = Spool.Field(printerName, id, "machine");
             if (JobAdded != null) JobAdded(job);
         }
